@@ -38,8 +38,7 @@ public class RangedAttack : AttackAction
                     // counts as a hit.
                     Vector3 raycast = controller.Pathfinder.target.position - controller.transform.position;
                     float distance = raycast.magnitude;
-                    // NameToLayer gives a layer index, but the raycast expects a bit mask.
-                    int layerMask = LayerMask.NameToLayer("Player");
+                    int layerMask = 1 << LayerMask.NameToLayer("Player");
                     RaycastHit2D hit = Physics2D.Raycast(controller.transform.position, raycast.normalized, distance, layerMask);
 
                     if (hit.collider != null) { canAttack = true; }

@@ -58,6 +58,8 @@ public class RoomManager : MonoBehaviour
             {
                 //endgame
                 GameManager.instance.UI.PanelChange(1);
+                EventAggregator.TriggerEvent("ResetGame");
+                GameManager.instance.ResetGame();
             }
         }
         

@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using Xunit;
+
+public class ExampleTests
+{
+    [Fact]
+    public void TheExampleBuildsTheLevelAndPlaysTypedLines()
+    {
+        var output = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Program.Run(new StringReader("mouse 12 0\ndown d\nwait 2.2\nup d\nstatus\nfly away\nwait soon\n"));
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        var text = output.ToString();
+        Assert.Contains("room active=True complete=False barrier=up key=hidden", text);
+        Assert.Contains("error: unknown line: fly away", text);
+        Assert.Contains("error: bad arguments: wait soon", text);
+    }
+}
