@@ -200,15 +200,17 @@ public static class Level
 
         var checkpoint = Box(Make("Checkpoint", 1, 0), 1, 6, true).AddComponent<Checkpoint>();
 
-        // The room. The floor is made before the walls and the room's own trigger, so that a
-        // point on it finds the floor first.
+        // The room, its trigger and floor on Ignore Raycast. The floor is made before the walls
+        // and the room's own trigger, so that a point on it finds the floor first.
         var room = Make("Room", 12, 0);
         Room = room.AddComponent<Room>();
         Room.Id = 1;
         Room.Name = "Hall";
         Room.RoomCamera = Make("RoomCamera", 12, 0, room.transform).AddComponent<CinemachineVirtualCamera>();
         Room.RoomCamera.Priority = 1;
-        Box(Make("Floor", 12, 0, room.transform), 14, 10, true).tag = "Floor";
+        var floor = Box(Make("Floor", 12, 0, room.transform), 14, 10, true);
+        floor.tag = "Floor";
+        floor.layer = room.layer = LayerMask.NameToLayer("Ignore Raycast");
         foreach (var (name, x, y, w, h) in new[] {
             ("WallNorth", 12f, 5.5f, 16f, 1f), ("WallSouth", 12f, -5.5f, 16f, 1f),
             ("WallWestUpper", 4.5f, 3.25f, 1f, 3.5f), ("WallWestLower", 4.5f, -3.25f, 1f, 3.5f),

@@ -39,10 +39,11 @@ static class Game
 
     public static void Put(Component c, float x, float y) => c.transform.position = new Vector3(x, y);
 
-    /// <summary>Puts the player at x,y for a frame: inside the room this wakes it.</summary>
+    /// <summary>Puts the player at x,y for two frames: inside the room, it wakes and its NPCs start.</summary>
     public static void Walk(PlayerController player, float x, float y)
     {
         Put(player, x, y);
+        Host.Step();
         Host.Step();
     }
 
