@@ -254,7 +254,7 @@ public static class Level
         speech.hangTime = 2;
         speech.textobjects.Add(GameObject.Prefab("Speech: Who goes there?"));
 
-        // The boss brute patrols, then charges and drops boulders; under half health it enrages.
+        // The boss brute roars, patrols, then charges and drops boulders; under half health it enrages.
         var dust = Box(GameObject.Prefab("DustCloud"), 1, 1, true);
         dust.AddComponent<CinemachineImpulseSource>();
         dust.AddComponent<DustCloudDestroy>();
@@ -289,6 +289,10 @@ public static class Level
         var ears = Make("SteamEars", 16, -1.5f, Brute.transform);
         ears.SetActive(false);
         brute.AddComponent<Enrager>().SteamEars = ears;
+        var roar = brute.AddComponent<SpeechController>();
+        roar.onStart = true;
+        roar.hangTime = 1.5f;
+        roar.textobjects.Add(GameObject.Prefab("Speech: Roar!"));
         brute.AddComponent<Bounce>().force = 0.02f;
         brute.AddComponent<CircleCollider2D>().isTrigger = true;
         Box(room, 14, 10, true);

@@ -37,6 +37,9 @@ static class Game
 
     public static void Mouse(float x, float y) => Input.mousePosition = Camera.main.WorldToScreenPoint(new Vector3(x, y));
 
+    public static void Near(Vector3 expected, Vector3 actual) =>
+        Assert.True((expected - actual).magnitude < 0.01f, $"expected {expected}, found {actual}");
+
     public static void Put(Component c, float x, float y) => c.transform.position = new Vector3(x, y);
 
     /// <summary>Puts the player at x,y for two frames: inside the room, it wakes and its NPCs start.</summary>

@@ -79,6 +79,7 @@ public class NpcTests
         var gap = (imp.transform.position - player.transform.position).magnitude;
         Assert.InRange(gap, 2, 3);
         Assert.True(imp.Pathfinder.IsWithinStoppingDistance);
+        Assert.True(imp.transform.localScale.x < 0);
         Host.Run(0.5f);
         Assert.Equal(gap, (imp.transform.position - player.transform.position).magnitude, 2);
     }
@@ -223,6 +224,7 @@ public class NpcTests
         Host.Run(0.55f);
 
         Assert.Equal(85, player.hp);
+        Game.Near(new Vector3(-1.8f, 0.9f), player.transform.position);
         Assert.True(boulder == null);
         var dust = Game.Find("DustCloud");
         Assert.True(dust.GetComponent<Collider2D>().isTrigger);
@@ -236,13 +238,17 @@ public class NpcTests
     }
 
     [Fact]
-    public void TheImpSpeaksOnItsFirstSightingForItsHangTime()
+    public void TheBruteRoarsOnStart_TheImpSpeaksOnItsFirstSighting_EachForItsHangTime()
     {
         var player = Game.Start();
         Game.Walk(player, 6, 2);
-        var speech = Game.Find("Speech");
-        Assert.Equal(Level.Imp.transform.position + new Vector3(0, 0.5f), speech.transform.position);
-        Host.Run(2);
+        var roar = Game.Find("Speech: Roar!");
+        var speech = Game.Find("Speech: Who");
+        Game.Near(new Vector3(16, -1.5f), roar.transform.position);
+        Game.Near(Level.Imp.transform.position + new Vector3(0, 0.5f), speech.transform.position);
+        Host.Run(1.5f);
+        Assert.True(roar == null);
+        Host.Run(0.5f);
         Assert.True(speech == null);
 
         Game.Walk(player, -3, 0);

@@ -79,6 +79,7 @@ public class PlayerTests
         Assert.NotNull(Game.Find("PlayerFireball"));
         Assert.Equal(90, player.mana, 0);
         Assert.Equal((1, 0.2f), (shake.impulses, shake.lastAmplitude));
+        Assert.Equal("fireball", player.AudioSource.lastOneShot.name);
         Host.Run(0.3f);
         Assert.Equal(35, Level.Imp.hp);
         Assert.Null(Game.Find("PlayerFireball"));
