@@ -25,7 +25,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => id;
-        public override string ToString() => name;
 
         public static void Destroy(Object obj) => Host.Destroy(obj);
 
@@ -92,7 +91,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
         public T AddComponent<T>() where T : Component => (T)Host.AddComponent(this, typeof(T));
         public bool CompareTag(string tag) => this.tag == tag;
     }
@@ -173,7 +171,7 @@ namespace UnityEngine
         // Kept as set; the hierarchy combines positions and scales but not rotations.
         public Quaternion rotation = Quaternion.identity;
 
-        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform parent => _parent;
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {

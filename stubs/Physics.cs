@@ -11,7 +11,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         int mask;
-        public int value { get => mask; set => mask = value; }
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int m) => new() { mask = m };
 
@@ -40,9 +39,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
-        internal Vector2 center => transform.position + Vector3.Scale(offset, transform.lossyScale);
+        internal Vector2 center => transform.position;
         internal float scale => Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y));
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
@@ -153,7 +151,6 @@ namespace UnityEngine
     {
         /// <summary>The other object's collider.</summary>
         public Collider2D collider;
-        public Collider2D otherCollider;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
@@ -231,7 +228,7 @@ namespace UnityEngine
             foreach (var (self, other) in new[] { (pair.a, pair.b), (pair.b, pair.a) })
             {
                 if (self.gameObject.pendingDestroy || other.gameObject.pendingDestroy || !self.gameObject.activeInHierarchy) continue;
-                object arg = message == "OnCollisionEnter2D" ? new Collision2D { collider = other, otherCollider = self } : other;
+                object arg = message == "OnCollisionEnter2D" ? new Collision2D { collider = other } : other;
                 foreach (var script in self.GetComponents<MonoBehaviour>()) Host.Call(script, message, arg);
             }
         }
