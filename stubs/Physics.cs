@@ -202,15 +202,11 @@ namespace UnityEngine
                 body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
 
             var colliders = Colliders(~0).ToList();
+            var bodies = colliders.Select(c => c.attachedRigidbody).ToList();
             var now = new List<(Collider2D a, Collider2D b)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
-                {
-                    Collider2D a = colliders[i], b = colliders[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == rb || !a.Overlaps(b)) continue;
-                    now.Add((a, b));
-                }
+                    if (bodies[i] != bodies[j] && colliders[i].Overlaps(colliders[j])) now.Add((colliders[i], colliders[j]));
             foreach (var pair in now)
             {
                 bool trigger = pair.a.isTrigger || pair.b.isTrigger, touching = contacts.Contains(pair);
