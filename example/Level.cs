@@ -15,15 +15,16 @@ using UnityEngine.UI;
 /// <summary>
 /// The level as the engine would load it from its scene: made in code from the project's own
 /// components and assets, with blank placeholders for art and sound. The player starts at (-3, 0),
-/// a checkpoint stands at (1, 0), the room fills x 5..19, y -5..5 with gaps in its west and east
-/// walls that its barriers close, and the locked door stands at (23, 0).
+/// a checkpoint stands at (1, 0), the first room fills x 5..19, y -5..5 with gaps in its west and
+/// east walls that its barriers close, the locked door stands at (23, 0), a second checkpoint at
+/// (25, 0), and the second room fills x 27..37, y -4..4 with a gap in its west wall.
 /// </summary>
 public static class Level
 {
     public const string Name = "Dungeon";
 
-    public static Room Room;
-    public static NpcController Imp, Brute;
+    public static Room Room, Room2;
+    public static NpcController Imp, Brute, Imp2;
     public static Door Door;
     public static Spell EnemyFireball;
 
@@ -124,6 +125,26 @@ public static class Level
         return npc;
     }
 
+    // A dormant room: its camera, a Floor-tagged floor, its walls and a light. The room and its floor
+    // are on Ignore Raycast, and the floor is made before the walls, so that a point on it finds the
+    // floor first. The room's own trigger is added last, after its NPCs.
+    static Room MakeRoom(string name, int id, string roomName, float x, float width, float height, params (string, float, float, float, float)[] walls)
+    {
+        var go = Make(name, x, 0);
+        var room = go.AddComponent<Room>();
+        room.Id = id;
+        room.Name = roomName;
+        room.RoomCamera = Make("RoomCamera", x, 0, go.transform).AddComponent<CinemachineVirtualCamera>();
+        room.RoomCamera.Priority = 1;
+        var floor = Box(Make("Floor", x, 0, go.transform), width, height, true);
+        floor.tag = "Floor";
+        floor.layer = go.layer = LayerMask.NameToLayer("Ignore Raycast");
+        foreach (var (wall, wx, wy, w, h) in walls)
+            Box(Make(wall, wx, wy, go.transform), w, h).layer = 8;
+        Make("Light", x, 0, go.transform).AddComponent<Light>();
+        return room;
+    }
+
     public static void Build()
     {
         Make("Main Camera", 0, 0).AddComponent<Camera>().tag = "MainCamera";
@@ -181,7 +202,7 @@ public static class Level
         gm.AddComponent<DoorManaer>();
         var pathfinding = gm.AddComponent<Pathfinding>();
         pathfinding.unwalkableMask = Layer("Enviroment");
-        pathfinding.gridWorldSize = new Vector2(36, 14);
+        pathfinding.gridWorldSize = new Vector2(52, 14);
         manager.grid = gm.AddComponent<Grid>();
         var playerCamera = Make("PlayerCamera", 0, 0).AddComponent<CinemachineVirtualCamera>();
         playerCamera.Priority = 2;
@@ -200,24 +221,12 @@ public static class Level
 
         var checkpoint = Box(Make("Checkpoint", 1, 0), 1, 6, true).AddComponent<Checkpoint>();
 
-        // The room, its trigger and floor on Ignore Raycast. The floor is made before the walls
-        // and the room's own trigger, so that a point on it finds the floor first.
-        var room = Make("Room", 12, 0);
-        Room = room.AddComponent<Room>();
-        Room.Id = 1;
-        Room.Name = "Hall";
-        Room.RoomCamera = Make("RoomCamera", 12, 0, room.transform).AddComponent<CinemachineVirtualCamera>();
-        Room.RoomCamera.Priority = 1;
-        var floor = Box(Make("Floor", 12, 0, room.transform), 14, 10, true);
-        floor.tag = "Floor";
-        floor.layer = room.layer = LayerMask.NameToLayer("Ignore Raycast");
-        foreach (var (name, x, y, w, h) in new[] {
+        Room = MakeRoom("Room", 1, "Hall", 12, 14, 10,
             ("WallNorth", 12f, 5.5f, 16f, 1f), ("WallSouth", 12f, -5.5f, 16f, 1f),
             ("WallWestUpper", 4.5f, 3.25f, 1f, 3.5f), ("WallWestLower", 4.5f, -3.25f, 1f, 3.5f),
             ("WallEastUpper", 19.5f, 3.25f, 1f, 3.5f), ("WallEastLower", 19.5f, -3.25f, 1f, 3.5f),
-            ("BarrierWest", 4.5f, 0f, 1f, 3f), ("BarrierEast", 19.5f, 0f, 1f, 3f) })
-            Box(Make(name, x, y, room.transform), w, h).layer = 8;
-        Make("Light", 12, 0, room.transform).AddComponent<Light>();
+            ("BarrierWest", 4.5f, 0f, 1f, 3f), ("BarrierEast", 19.5f, 0f, 1f, 3f));
+        var room = Room.gameObject;
         Make("Waypoint A", 10, 3, room.transform);
         Make("Waypoint B", 15, -3, room.transform);
         Box(Make("Key", 7, -3, room.transform), 0.6f, 0.6f, true).AddComponent<Key>().DoorID = 1;
@@ -301,5 +310,15 @@ public static class Level
         Door = Box(Make("Door", 23, 0), 1, 3).AddComponent<Door>();
         Door.gameObject.layer = 8;
         Door.ID = 1;
+
+        // Behind the door, a checkpoint that resets the second room, and that room with an imp.
+        var checkpoint2 = Box(Make("Checkpoint2", 25, 0), 1, 6, true).AddComponent<Checkpoint>();
+        Room2 = MakeRoom("Room2", 2, "Crypt", 32, 10, 8,
+            ("WallNorth", 32f, 4.5f, 12f, 1f), ("WallSouth", 32f, -4.5f, 12f, 1f), ("WallEast", 37.5f, 0f, 1f, 8f),
+            ("WallWestUpper", 26.5f, 2.75f, 1f, 2.5f), ("WallWestLower", 26.5f, -2.75f, 1f, 2.5f));
+        Imp2 = Npc("Imp2", 33, 2, Room2.transform, impModel, impWander, remain);
+        Imp2.castObject = Make("Hand", 33.5f, 2, Imp2.transform);
+        Box(Room2.gameObject, 10, 8, true);
+        checkpoint2.resetObjects.Add(Imp2.gameObject);
     }
 }

@@ -11,9 +11,9 @@ using UnityEngine;
 ///                             mouse button (mouse0 mouse1)
 ///   mouse X Y                 the mouse over world point X,Y
 ///   wait S                    run the game S seconds
-///   event NPC METHOD          an animation event on the NPC (Imp, Brute): DoThaStomp, or
+///   event NPC METHOD          an animation event on the NPC (Imp, Brute, Imp2): DoThaStomp, or
 ///                             ChannelFireballs with the enemies' fireball
-///   status                    the player, the NPCs, the room, the door and the UI
+///   status                    the player, the NPCs, the rooms, the door and the UI
 /// </summary>
 public static class Program
 {
@@ -59,7 +59,7 @@ public static class Program
                 Host.Run(float.Parse(words[1]));
                 return true;
             case "event":
-                var npc = new[] { Level.Imp, Level.Brute }.FirstOrDefault(n => n != null && n.name == words[1]);
+                var npc = new[] { Level.Imp, Level.Brute, Level.Imp2 }.FirstOrDefault(n => n != null && n.name == words[1]);
                 if (npc == null) return false;
                 if (words[2] == "DoThaStomp") npc.DoThaStomp();
                 else if (words[2] == "ChannelFireballs") npc.ChannelFireballs(Level.EnemyFireball);
@@ -77,16 +77,17 @@ public static class Program
         var p = Level.Player;
         Console.WriteLine($"[{Time.time,6:F2}] player pos={(Vector2)p.transform.position} hp={p.hp:F1} mana={p.mana:F1} " +
             $"facing={(p.transform.localScale.x > 0 ? "right" : "left")} active={p.IsActive}");
-        foreach (var (name, npc) in new[] { ("Imp", Level.Imp), ("Brute", Level.Brute) })
+        foreach (var (name, npc) in new[] { ("Imp", Level.Imp), ("Brute", Level.Brute), ("Imp2", Level.Imp2) })
             Console.WriteLine(npc == null ? $"         npc {name} gone" :
                 $"         npc {name} active={npc.gameObject.activeSelf} hp={npc.hp:F1} state={npc.StateMachine.CurrentState.name} pos={(Vector2)npc.transform.position}");
-        var room = Level.Room;
-        Console.WriteLine($"         room active={room.IsActive} complete={room.IsComplete} " +
-            $"barrier={(room.Barriers[0].activeSelf ? "up" : "down")} key={(room.KeyToDrop.activeSelf ? "shown" : "hidden")}");
+        foreach (var room in new[] { Level.Room, Level.Room2 })
+            Console.WriteLine($"         room {room.Id} active={room.IsActive} complete={room.IsComplete} camera={room.RoomCamera.Priority} " +
+                $"barrier={(room.Barriers.Count == 0 ? "none" : room.Barriers[0].activeSelf ? "up" : "down")} " +
+                $"key={(!room.HasKey ? "none" : room.KeyToDrop.activeSelf ? "shown" : "hidden")}");
         var door = Level.Door;
         Console.WriteLine($"         door locked={door.locked} keysneeded={door.keysneeded} present={door != null}");
         var ui = GameManager.instance.UI;
-        Console.WriteLine($"         ui panel={ui.panels.FindIndex(x => x.activeSelf)} bossPanel={(ui.bossHPPanel.activeSelf ? "on" : "off")} " +
+        Console.WriteLine($"         ui panel={ui.panels.FindIndex(x => x.activeSelf)} playerCamera={GameManager.instance.GetComponent<RoomManager>().PlayerCamera.Priority} bossPanel={(ui.bossHPPanel.activeSelf ? "on" : "off")} " +
             $"bossSlider={ui.enemyhp.value:F2} hp={ui.playerhp.value:F2} mana={ui.playermana.value:F2}");
     }
 }

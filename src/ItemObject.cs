@@ -24,7 +24,7 @@ public class ItemObject : MonoBehaviour
         _spriteRenderer.enabled = false;
         Assets.Scripts.Core.AudioUtil.RandomizeClipPitchAndPlay(_audioSource, _audioSource.clip, 0.75f, 1.25f);
 
-        // Any collider triggers this; a collider without PlayerController passes null to Pickup.
+        // Layer 12 meets only the Player layer in the project's layer collision matrix, so only the player triggers this.
         if (model != null) model.Pickup(collision.gameObject.GetComponent<PlayerController>());
 
         Invoke("DestroySelf", 0.5f);

@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics (not Unity's code): axis-aligned boxes and circles at their
 // objects' positions, ray and overlap queries, bodies moved by their velocity, and trigger and
-// collision messages. No collision response. Layer names come from the project's TagManager.asset.
+// collision messages. No collision response. Layer names come from the project's TagManager.asset,
+// which layers meet from its Physics2DSettings.asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,11 +23,14 @@ namespace UnityEngine
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
 
+        // The trimmed lines of one of the project's settings files, copied beside the build.
+        internal static IEnumerable<string> Settings(string file) =>
+            File.ReadLines(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", file)).Select(l => l.Trim());
+
         // The "layers:" list of the settings in Unity's format, one "- name" line per layer.
         static string[] ReadLayers()
         {
-            var lines = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "TagManager.asset"))
-                .Select(l => l.Trim()).SkipWhile(l => l != "layers:").Skip(1).TakeWhile(l => l.StartsWith("-"));
+            var lines = Settings("TagManager.asset").SkipWhile(l => l != "layers:").Skip(1).TakeWhile(l => l.StartsWith("-"));
             return lines.Select(l => l.Substring(1).Trim()).ToArray();
         }
     }
@@ -158,6 +162,20 @@ namespace UnityEngine
     public static class Physics2D
     {
         internal static List<(Collider2D a, Collider2D b)> contacts = new();
+        static uint[] matrix;
+
+        // Whether two layers meet in the layer collision matrix: one row of 32 bits per layer,
+        // written in Unity's format as the little-endian hex of each row.
+        static bool Meet(int a, int b)
+        {
+            if (matrix == null)
+            {
+                var hex = LayerMask.Settings("Physics2DSettings.asset").First(l => l.StartsWith("m_LayerCollisionMatrix:")).Split(':')[1].Trim();
+                var bytes = Convert.FromHexString(hex);
+                matrix = Enumerable.Range(0, 32).Select(i => System.Buffers.Binary.BinaryPrimitives.ReadUInt32LittleEndian(bytes.AsSpan(i * 4))).ToArray();
+            }
+            return (matrix[a] >> b & 1) != 0;
+        }
 
         // Colliders in the order they were made, so that equal hits resolve the same way each time.
         internal static IEnumerable<Collider2D> Colliders(int layerMask) =>
@@ -194,7 +212,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Moves the bodies by their velocity, then sends OnTriggerEnter2D/Stay2D/Exit2D for pairs
-        /// with a trigger and OnCollisionEnter2D for solid pairs, where either side has a body.
+        /// with a trigger and OnCollisionEnter2D for solid pairs, where either side has a body and
+        /// the two layers meet.
         /// </summary>
         internal static void Step()
         {
@@ -206,7 +225,8 @@ namespace UnityEngine
             var now = new List<(Collider2D a, Collider2D b)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
-                    if (bodies[i] != bodies[j] && colliders[i].Overlaps(colliders[j])) now.Add((colliders[i], colliders[j]));
+                    if (bodies[i] != bodies[j] && Meet(colliders[i].gameObject.layer, colliders[j].gameObject.layer) &&
+                        colliders[i].Overlaps(colliders[j])) now.Add((colliders[i], colliders[j]));
             foreach (var pair in now)
             {
                 bool trigger = pair.a.isTrigger || pair.b.isTrigger, touching = contacts.Contains(pair);

@@ -19,7 +19,7 @@ public class ExampleTests
             Console.SetOut(console);
         }
         var text = output.ToString();
-        Assert.Contains("room active=True complete=False barrier=up key=hidden", text);
+        Assert.Contains("room 1 active=True complete=False camera=2 barrier=up key=hidden", text);
         Assert.Contains("error: unknown line: fly away", text);
         Assert.Contains("error: bad arguments: wait soon", text);
     }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Assets.Scripts.NPC;
 using Cinemachine;
@@ -153,7 +154,7 @@ public class PlayerTests
     }
 
     [Fact]
-    public void AnNpcDiesOnce_DropsItsItem_LeavesTheRoom_AndIsRemoved()
+    public void AnNpcDiesOnce_DropsItsItemUntouchedAtItsFeet_LeavesTheRoom_AndIsRemoved()
     {
         var player = Game.Start();
         Game.Walk(player, 6, -4);
@@ -165,9 +166,26 @@ public class PlayerTests
         Assert.All(imp.GetComponents<Collider2D>(), c => Assert.True(c.isTrigger));
         Assert.True(imp.Animator.GetBool("IsDead"));
         Assert.DoesNotContain(imp, Level.Room.NPCs);
-        Assert.Equal(1, Game.Count<ItemObject>());
-        Host.Run(2.6f);
+        var item = Object.FindObjectsOfType<ItemObject>().Single();
+        Assert.Equal(imp.transform.position, item.transform.position);
+        var log = new StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(log);
+        try
+        {
+            Host.Run(2.6f);
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
         Assert.True(imp == null);
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.True(item.GetComponent<SpriteRenderer>().enabled);
+
+        player.hp = 50;
+        Game.Walk(player, item.transform.position.x, item.transform.position.y);
+        Assert.Equal(80, player.hp);
     }
 
     [Fact]

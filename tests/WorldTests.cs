@@ -27,7 +27,6 @@ public class WorldTests
         Assert.True(room.IsComplete);
         Assert.All(room.Barriers, b => Assert.False(b.activeSelf));
         Assert.True(room.KeyToDrop.activeSelf);
-        Assert.True(GameManager.instance.UI.panels[1].activeSelf);
 
         Game.Walk(player, -3, 0);
         Assert.False(room.IsActive);
@@ -49,7 +48,6 @@ public class WorldTests
         Game.Walk(player, -3, 0);
         Assert.True(Level.Room.IsActive);
 
-        Rooms.Rooms.Add(new GameObject("Crypt").AddComponent<Room>());
         Level.Imp.Damage(100);
         Level.Brute.Damage(200);
         Assert.True(Level.Room.IsComplete);
@@ -117,10 +115,13 @@ public class WorldTests
     {
         var player = Game.Start();
         Game.Walk(player, 6, -4);
-        Input.Hold("d", true);
         Level.Imp.Damage(100);
         Level.Brute.Damage(200);
+        Game.Walk(player, 30, 0);
+        Input.Hold("d", true);
+        Level.Imp2.Damage(100);
         Host.Step();
+        Assert.True(GameManager.instance.UI.panels[1].activeSelf);
         Assert.False(player.IsActive);
         Assert.Equal(Vector2.zero, player.GetComponent<Rigidbody2D>().velocity);
 
