@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Xunit;
 
@@ -7,18 +6,7 @@ public class ExampleTests
     [Fact]
     public void TheExampleBuildsTheLevelAndPlaysTypedLines()
     {
-        var output = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            Program.Run(new StringReader("mouse 12 0\ndown d\nwait 2.2\nup d\nstatus\nfly away\nwait soon\n"));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        var text = output.ToString();
+        var text = Game.Output(() => Program.Run(new StringReader("mouse 12 0\ndown d\nwait 2.2\nup d\nstatus\nfly away\nwait soon\n")));
         Assert.Contains("room 1 active=True complete=False camera=2 barrier=up key=hidden", text);
         Assert.Contains("error: unknown line: fly away", text);
         Assert.Contains("error: bad arguments: wait soon", text);

@@ -54,6 +54,23 @@ static class Game
     public static RangedAttack BruteRanged =>
         (RangedAttack)Level.Brute.StateMachine.CurrentState.Transitions[0].TrueState.Actions[1];
 
+    /// <summary>What run prints to the console.</summary>
+    public static string Output(System.Action run)
+    {
+        var output = new System.IO.StringWriter();
+        var console = System.Console.Out;
+        System.Console.SetOut(output);
+        try
+        {
+            run();
+        }
+        finally
+        {
+            System.Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
     public static int Count<T>() where T : Object => Object.FindObjectsOfType<T>().Length;
 
     public static GameObject Find(string prefix) =>

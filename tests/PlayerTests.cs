@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Assets.Scripts.NPC;
 using Cinemachine;
@@ -168,19 +167,9 @@ public class PlayerTests
         Assert.DoesNotContain(imp, Level.Room.NPCs);
         var item = Object.FindObjectsOfType<ItemObject>().Single();
         Assert.Equal(imp.transform.position, item.transform.position);
-        var log = new StringWriter();
-        var console = System.Console.Out;
-        System.Console.SetOut(log);
-        try
-        {
-            Host.Run(2.6f);
-        }
-        finally
-        {
-            System.Console.SetOut(console);
-        }
+        var log = Game.Output(() => Host.Run(2.6f));
         Assert.True(imp == null);
-        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.DoesNotContain("Exception", log);
         Assert.True(item.GetComponent<SpriteRenderer>().enabled);
 
         player.hp = 50;
