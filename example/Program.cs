@@ -83,7 +83,7 @@ public static class Program
         foreach (var room in new[] { Level.Room, Level.Room2 })
             Console.WriteLine($"         room {room.Id} active={room.IsActive} complete={room.IsComplete} camera={room.RoomCamera.Priority} " +
                 $"barrier={(room.Barriers.Count == 0 ? "none" : room.Barriers[0].activeSelf ? "up" : "down")} " +
-                $"key={(!room.HasKey ? "none" : room.KeyToDrop.activeSelf ? "shown" : "hidden")}");
+                $"key={(!room.HasKey ? "none" : room.KeyToDrop == null ? "used" : room.KeyToDrop.activeSelf ? "shown" : "hidden")}");
         var door = Level.Door;
         Console.WriteLine($"         door locked={door.locked} keysneeded={door.keysneeded} present={door != null}");
         var ui = GameManager.instance.UI;

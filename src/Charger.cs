@@ -95,6 +95,7 @@ public class Charger : MonoBehaviour
     /// </summary>
     private void OnCollisionEnter2D(Collision2D collision)
     {
+        if (!Charging) return;
         if (Charging && timer < Time.time)
         {
             ImpulseSource.GenerateImpulse();

@@ -30,16 +30,17 @@ public class Checkpoint : MonoBehaviour
     public void Reset()
     {
         // Every reset object must carry an NpcController, or the GetComponent result is null and
-        // the call throws.
+        // the call throws. An object that was killed and destroyed stays gone.
         for (int i = 0; i < resetObjects.Count; i++)
         {
+            if (resetObjects[i] == null) continue;
             resetObjects[i].transform.position = GhostObjects[i].transform.position;
             resetObjects[i].GetComponent<Assets.Scripts.NPC.NpcController>().resetHP();
         }
 
         foreach (GameObject resetObject in resetObjects)
         {
-            resetObject.SetActive(true);
+            if (resetObject != null) resetObject.SetActive(true);
         }
     }
 

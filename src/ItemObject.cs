@@ -20,12 +20,15 @@ public class ItemObject : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
+        // Only the player picks the item up, and only once.
+        var player = collision.gameObject.GetComponent<PlayerController>();
+        if (player == null || !_spriteRenderer.enabled) return;
+
         // The object hides right away but lives 0.5 s more so the pickup sound can finish.
         _spriteRenderer.enabled = false;
         Assets.Scripts.Core.AudioUtil.RandomizeClipPitchAndPlay(_audioSource, _audioSource.clip, 0.75f, 1.25f);
 
-        // Layer 12 meets only the Player layer in the project's layer collision matrix, so only the player triggers this.
-        if (model != null) model.Pickup(collision.gameObject.GetComponent<PlayerController>());
+        if (model != null) model.Pickup(player);
 
         Invoke("DestroySelf", 0.5f);
     }

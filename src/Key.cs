@@ -8,11 +8,11 @@ public class Key : MonoBehaviour
     {
         var PlayerController = collision.gameObject.GetComponent<PlayerController>();
 
-        // Only a collider carrying PlayerController counts. Each new trigger entry uses up another
-        // key needed by that door.
+        // Only a collider carrying PlayerController counts. The key is used up by its first touch.
         if(PlayerController != null) 
         { 
             GameManager.instance.GetComponent<DoorManaer>().UnlockDoor(DoorID); 
+            Destroy(gameObject);
         }
     }
 }

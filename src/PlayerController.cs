@@ -194,12 +194,11 @@ public class PlayerController : Controller
                     aState = ActionState.Rolling;
                     // Speed is distance over time, so the roll lasts about DodgeTime seconds. For
                     // example, distance 4 over 0.2 s gives 20 units/s.
-                    roll = new(model.dodgeDistance, model.dodgeDistance/model.DodgeTime, dir);
+                    roll = new(model.dodgeDistance, model.dodgeDistance/model.DodgeTime, dir.normalized);
                 }
             }
 
-            // Normalized after the roll is created, so diagonal walking is no faster than straight
-            // walking.
+            // Normalized so diagonal walking and rolling are no faster than straight.
             dir = dir.normalized;
             if (dir != Vector2.zero)
             {

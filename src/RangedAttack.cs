@@ -66,7 +66,7 @@ public class RangedAttack : AttackAction
                     // Casting starts from castObject when one is assigned, otherwise from the
                     // NPC's own position.
                     if (controller.castObject != null) pos = controller.castObject.transform.position;
-                    spell.Cast(pos, controller.Pathfinder.target.position, controller.gameObject);
+                    if (spell != null) spell.Cast(pos, controller.Pathfinder.target.position, controller.gameObject);
                     // Blocks the next attack until CheckAttack restores CanAttack.
                     controller.CanAttack = false;
                     controller.CheckAttack();

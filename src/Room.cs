@@ -169,6 +169,8 @@ public class Room : MonoBehaviour
 
     public void InitLights(bool fadeIn)
     {
+        // Fades still running stop here, so each light has one fade at a time.
+        StopAllCoroutines();
         foreach (Light roomLight in Lights)
         {
             float min = 0f;
@@ -220,7 +222,6 @@ public class Room : MonoBehaviour
 
             if (playerLeftRoom != IsActive)
             {
-                // Starts a new fade for every room light, not just this one.
                 InitLights(IsActive);
                 yield break;
             }

@@ -67,15 +67,17 @@ namespace UnityEngine
         public GameObject(string name)
         {
             this.name = name;
-            transform = new Transform { gameObject = this };
-            components.Add(transform);
+            ownTransform = new Transform { gameObject = this };
+            components.Add(ownTransform);
             Host.objects.Add(this);
         }
 
         /// <summary>Host side: a prefab, kept outside the scene until instantiated.</summary>
         public static GameObject Prefab(string name) => new GameObject(name) { isAsset = true };
 
-        public Transform transform { get; }
+        // As in Unity, a destroyed object's transform can no longer be reached.
+        public Transform transform => destroyed ? throw new InvalidOperationException($"{name} has been destroyed but is still used") : ownTransform;
+        internal readonly Transform ownTransform;
         public bool activeSelf { get; internal set; } = true;
 
         public bool activeInHierarchy => activeSelf && !destroyed &&
@@ -141,6 +143,11 @@ namespace UnityEngine
         {
             foreach (var c in Host.coroutines.Where(c => c.owner == this && c.name == methodName))
                 c.done = true;
+        }
+
+        public void StopAllCoroutines()
+        {
+            foreach (var c in Host.coroutines.Where(c => c.owner == this)) c.done = true;
         }
 
         public void Invoke(string methodName, float time) => Host.invokes.Add((this, methodName, Time.time + time));

@@ -63,7 +63,7 @@ namespace UnityEngine
             {
                 if (o is GameObject g)
                 {
-                    g.transform.parent?.children.Remove(g.transform);
+                    g.ownTransform.parent?.children.Remove(g.ownTransform);
                     MarkDestroyed(g);
                 }
                 else if (o is Component c)
@@ -97,7 +97,7 @@ namespace UnityEngine
             Live<MonoBehaviour>().Where(b => b.enabled && b.awoken);
 
         internal static IEnumerable<GameObject> Hierarchy(GameObject g) =>
-            g.transform.children.SelectMany(t => Hierarchy(t.gameObject)).Prepend(g);
+            g.ownTransform.children.SelectMany(t => Hierarchy(t.gameObject)).Prepend(g);
 
         static void MarkDestroyed(GameObject g)
         {

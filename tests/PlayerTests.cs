@@ -65,6 +65,15 @@ public class PlayerTests
         Host.Run(0.3f);
         Assert.InRange(player.transform.position.x, 3, 3.6f);
         Assert.False(player.Animator.GetBool("IsDashing"));
+
+        Game.Put(player, -3, 0);
+        Input.Hold("d", true);
+        Input.Hold("w", true);
+        Game.Press("space");
+        Input.Hold("d", false);
+        Input.Hold("w", false);
+        Host.Run(0.3f);
+        Assert.InRange((player.transform.position - new Vector3(-3, 0)).magnitude, 2.7f, 3.05f);
     }
 
     [Fact]

@@ -56,7 +56,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void TheKeyCountsDownItsDoor_AnUnlockedDoorIsRemovedOnTouch_ALockedOneStays()
+    public void EachKeyCountsDownItsDoorOnce_AnUnlockedDoorIsRemovedOnTouch_ALockedOneStays()
     {
         var player = Game.Start();
         var door = Level.Door;
@@ -64,15 +64,17 @@ public class WorldTests
         var key = Level.Room.KeyToDrop;
         key.transform.position = new Vector3(-6, 0);
         key.SetActive(true);
+        Object.Instantiate(key, new Vector3(-6, 3), Quaternion.identity);
 
         Game.Walk(player, 23, 0);
         Assert.True(door != null);
-        for (int touch = 1; touch <= 2; touch++)
+        foreach (var (y, keysneeded) in new[] { (0, 1), (0, 1), (3, 0) })
         {
-            Game.Walk(player, -3, 0);
-            Game.Walk(player, -6, 0);
-            Assert.Equal((2 - touch, touch == 1), (door.keysneeded, door.locked));
+            Game.Walk(player, -3, y);
+            Game.Walk(player, -6, y);
+            Assert.Equal((keysneeded, keysneeded > 0), (door.keysneeded, door.locked));
         }
+        Assert.True(key == null);
         Game.Walk(player, 23, 0);
         Assert.True(door == null);
     }
@@ -87,9 +89,12 @@ public class WorldTests
         Game.Walk(player, 6, -4);
         Host.Run(1);
         var imp = Level.Imp;
+        Level.Brute.Damage(1000);
+        Host.Run(2.6f);
         imp.Damage(30);
         player.Damage(1000);
-        while (player != null) Host.Step();
+        for (int frame = 0; player != null && frame < 200; frame++) Host.Step();
+        Assert.True(player == null);
 
         Assert.Equal((new Vector3(9, 2), 60f, true), (imp.transform.position, imp.hp, imp.gameObject.activeSelf));
         var respawned = Level.Player;
