@@ -96,7 +96,7 @@ public class Charger : MonoBehaviour
     private void OnCollisionEnter2D(Collision2D collision)
     {
         if (!Charging) return;
-        if (Charging && timer < Time.time)
+        if (timer < Time.time)
         {
             ImpulseSource.GenerateImpulse();
             if (collision.transform.gameObject.layer == LayerMask.NameToLayer("Player"))

@@ -47,31 +47,31 @@ public class PlayerTests
         Assert.Equal(100, player.mana);
     }
 
+    /// <summary>Presses space while holding the given movement keys.</summary>
+    static void Roll(params string[] keys)
+    {
+        foreach (var key in keys) Input.Hold(key, true);
+        Game.Press("space");
+        foreach (var key in keys) Input.Hold(key, false);
+    }
+
     [Fact]
     public void SpaceRollsDodgeDistanceForItsManaAndAWallStopsIt()
     {
         var player = Game.Start();
-        Input.Hold("d", true);
-        Game.Press("space");
-        Input.Hold("d", false);
+        Roll("d");
         Host.Run(0.3f);
         Assert.InRange(player.transform.position.x, -0.3f, 0.05f);
         Assert.InRange(player.mana, 86, 87);
 
         Game.Put(player, 2.5f, 3);
-        Input.Hold("d", true);
-        Game.Press("space");
-        Input.Hold("d", false);
+        Roll("d");
         Host.Run(0.3f);
         Assert.InRange(player.transform.position.x, 3, 3.6f);
         Assert.False(player.Animator.GetBool("IsDashing"));
 
         Game.Put(player, -3, 0);
-        Input.Hold("d", true);
-        Input.Hold("w", true);
-        Game.Press("space");
-        Input.Hold("d", false);
-        Input.Hold("w", false);
+        Roll("d", "w");
         Host.Run(0.3f);
         Assert.InRange((player.transform.position - new Vector3(-3, 0)).magnitude, 2.7f, 3.05f);
     }
@@ -109,9 +109,7 @@ public class PlayerTests
         Assert.Single(Object.FindObjectsOfType<Projectile>());
 
         player.mana = 14;
-        Input.Hold("d", true);
-        Game.Press("space");
-        Input.Hold("d", false);
+        Roll("d");
         Assert.False(player.Animator.GetBool("IsDashing"));
         Assert.Equal(14, player.mana, 0);
     }
