@@ -6,9 +6,9 @@ public class Bounce : MonoBehaviour
 
     public void OnTriggerStay2D(Collider2D collision)
     {
-        // Reacts to objects on the same layer or on layer 8, pushing this object away by force per
-        // physics step.
-        if (collision.gameObject.layer == gameObject.layer || collision.gameObject.layer == 8)
+        // Reacts to objects on the same layer or on the Enviroment layer, pushing this object away by
+        // force per physics step.
+        if (collision.gameObject.layer == gameObject.layer || collision.gameObject.layer == LayerMask.NameToLayer("Enviroment"))
         {
             Vector2 diff = collision.ClosestPoint(transform.position) - (Vector2)transform.position;
 

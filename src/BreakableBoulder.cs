@@ -15,9 +15,9 @@ public class BreakableBoulder : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        // Only a layer 10 collision breaks it: the death animation plays and the object is removed
-        // 2 s later.
-        if (collision.gameObject.layer == 10)
+        // Only an Enemy-layer collision breaks it: the death animation plays and the object is
+        // removed 2 s later.
+        if (collision.gameObject.layer == LayerMask.NameToLayer("Enemy"))
         {
             Animator.SetBool("IsDead", true);
             Invoke("BreakSelf", 2f);

@@ -162,8 +162,7 @@ public class Controller : MonoBehaviour
 
     public void HandleNpcDeath(Assets.Scripts.NPC.NpcController controller)
     {
-        // Layer 0 is Unity's Default layer.
-        controller.gameObject.layer = 0;
+        controller.gameObject.layer = LayerMask.NameToLayer("Default");
         controller.FSMAttached = Assets.Scripts.NPC.AttachedStatus.Detached;
         if (controller.Model.SpawnItem == true)
         {

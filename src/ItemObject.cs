@@ -10,8 +10,8 @@ public class ItemObject : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Sets layer 12 in code, overriding whatever layer the prefab had.
-        gameObject.layer = 12;
+        // Sets the Item layer in code, overriding whatever layer the prefab had.
+        gameObject.layer = LayerMask.NameToLayer("Item");
 
         _audioSource = GetComponent<AudioSource>();
         _spriteRenderer = GetComponent<SpriteRenderer>();

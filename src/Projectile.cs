@@ -45,8 +45,8 @@ public class Projectile : MonoBehaviour
             {
                 ImpulseSource.GenerateImpulse();
             }
-            // Only layers 9 and 10 take damage. Other contact layers just destroy it.
-            if (collision.gameObject.layer == 9 || collision.gameObject.layer == 10)
+            // Only the Player and Enemy layers take damage. Other contact layers just destroy it.
+            if (collision.gameObject.layer == LayerMask.NameToLayer("Player") || collision.gameObject.layer == LayerMask.NameToLayer("Enemy"))
                 collision.GetComponent<Controller>().Damage(damage);
 
             Destroy(this.gameObject);

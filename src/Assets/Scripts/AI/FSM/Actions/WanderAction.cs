@@ -16,8 +16,8 @@ namespace Assets.Scripts.AI.FSM.Actions
         {
             if (!controller.IsMoving && controller.CanMove)
             {
-                // Every layer except layer 10 is cast against.
-                int mask = 1 << 10;
+                // Every layer except Enemy is cast against.
+                int mask = 1 << LayerMask.NameToLayer("Enemy");
                 mask = ~mask;
 
                 if (!controller.IsPathfinding)
