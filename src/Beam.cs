@@ -15,8 +15,7 @@ public class Beam : MonoBehaviour
     void Update()
     {
         // The Vector2 cast drops the origin's z; the target keeps its own.
-        var temp = new [] { (Vector3)(Vector2)origan, target, };
-        LR.SetPositions(temp);
+        LR.SetPositions(new [] { (Vector3)(Vector2)origan, target, });
         transform.position = origan;
     }
 

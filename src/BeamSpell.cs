@@ -11,9 +11,9 @@ public class BeamSpell : ChanneledSpell
     {
         Vector2 local = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         Vector3 dir = ((Vector3)local - pos).normalized;
-        var layerMask = (LayerMask)(LayerMask.GetMask("Enviroment", "Enemy"));
+        var layerMask = LayerMask.GetMask("Enviroment", "Enemy");
         RaycastHit2D hit;
-        hit = Physics2D.Raycast(pos, dir, 100, (int)layerMask);
+        hit = Physics2D.Raycast(pos, dir, 100, layerMask);
 
         if (hit.collider != null)
         {
@@ -42,9 +42,9 @@ public class BeamSpell : ChanneledSpell
         Vector2 local = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         Vector3 dir = ((Vector3)local - pos).normalized;
                 
-        var layerMask = (LayerMask)(LayerMask.GetMask("Enviroment", "Enemy"));
+        var layerMask = LayerMask.GetMask("Enviroment", "Enemy");
         RaycastHit2D hit;
-        hit = Physics2D.Raycast(pos, dir, 100, (int)layerMask);
+        hit = Physics2D.Raycast(pos, dir, 100, layerMask);
 
         
         if (hit.collider != null)

@@ -63,8 +63,8 @@ public class Charger : MonoBehaviour
 
         // The probe starts at the collider point closest to three units ahead along Dir and
         // reaches one frame's step.
-        var hit = Physics2D.Raycast(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + (Vector3)Dir * 3), Dir, dist, (int)mask);
-        Debug.DrawRay(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + (Vector3)Dir * 3), Dir * dist, Color.red, 0.5f);
+        var hit = Physics2D.Raycast(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + Dir * 3), Dir, dist, mask);
+        Debug.DrawRay(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + Dir * 3), Dir * dist, Color.red, 0.5f);
         if (hit.collider == null)
         {
             transform.position += Dir * dist;

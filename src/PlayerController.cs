@@ -226,10 +226,9 @@ public class PlayerController : Controller
                 else
                 {
                     var dist = roll.rollSpeed * Time.deltaTime;
-                    var layerMask = (LayerMask)(LayerMask.GetMask("Enviroment", "Enemy"));
                     // Probes 0.5 units ahead from the collider point nearest the next position. A
                     // hit on model.collisionMask ends the roll without moving.
-                    var hit = Physics2D.Raycast(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + (Vector3)(roll.rollDir * dist)), roll.rollDir, 0.5f,(int)model.collisionMask);
+                    var hit = Physics2D.Raycast(gameObject.GetComponent<Collider2D>().ClosestPoint(transform.position + roll.rollDir * dist), roll.rollDir, 0.5f, model.collisionMask);
                     if(hit.collider == null)
                     {
                         // The roll moves the transform directly rather than through the rigidbody.
@@ -294,8 +293,7 @@ public class PlayerController : Controller
                             // state.
                             if(ChanneledSpell != null)
                             {
-                                GameObject temp = ChanneledSpell;
-                                Destroy(temp);
+                                Destroy(ChanneledSpell);
 
                                 ChanneledSpell = null;
                                 _isChanneling = false;
@@ -443,8 +441,7 @@ public class PlayerController : Controller
             ChannelAudioSource.Stop();
             _isChanneling = false;
             IsAttacking = false;
-            GameObject temp = ChanneledSpell;
-            Destroy(temp);
+            Destroy(ChanneledSpell);
 
             ChanneledSpell = null;
         }

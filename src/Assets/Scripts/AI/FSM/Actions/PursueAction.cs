@@ -1,7 +1,4 @@
-using System.Drawing;
 using Assets.Scripts.NPC;
-using Cinemachine;
-using Color = UnityEngine.Color;
 using UnityEngine;
 
 namespace Assets.Scripts.AI.FSM.Actions
@@ -38,11 +35,10 @@ namespace Assets.Scripts.AI.FSM.Actions
 
                 if (aiInSightRange)
                 {
-                    LayerMask interactiveMask = controller.LineOfSightMask;
                     // The ray spans exactly the distance to the target on LineOfSightMask. The
                     // first collider hit must be tagged Player, and anything else blocks.
                     RaycastHit2D hit = Physics2D.Raycast(controller.transform.position, distanceToTarget.normalized,
-                        distanceMagnitude, interactiveMask);
+                        distanceMagnitude, controller.LineOfSightMask);
 
                     if (hit.collider != null)
                     {

@@ -1,6 +1,5 @@
 using Assets.Scripts.NPC;
 using UnityEngine;
-using Vector2 = UnityEngine.Vector2;
 
 namespace Assets.Scripts.AI.FSM.Actions
 {
@@ -53,7 +52,7 @@ namespace Assets.Scripts.AI.FSM.Actions
         /// </summary>
         private Vector3 RandomNavCircle(Vector3 origin, float dist, int layerMask)
         {
-            Vector3 randomDirection = (Vector2)UnityEngine.Random.insideUnitCircle * dist;
+            Vector3 randomDirection = Random.insideUnitCircle * dist;
             randomDirection += origin;
 
             RaycastHit2D hit = Physics2D.CircleCast(randomDirection, 0.1f, Vector2.zero, dist, layerMask);
