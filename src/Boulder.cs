@@ -34,7 +34,7 @@ public class Boulder : MonoBehaviour
 
         if (progress >= 1)
         {
-            List<Collider2D> listn = new();
+            List<Collider2D> overlaps = new();
 
             ContactFilter2D filter;
             filter = new ContactFilter2D();
@@ -42,13 +42,13 @@ public class Boulder : MonoBehaviour
                     LayerMask.GetMask("Player", "Enviroment")
                 );
 
-            var num = this.GetComponent<Collider2D>().OverlapCollider(
+            var overlapCount = this.GetComponent<Collider2D>().OverlapCollider(
                 filter,
-                listn
+                overlaps
             );
 
 
-            foreach(var col in listn)
+            foreach(var col in overlaps)
             {
                 if (col.gameObject.GetComponent<PlayerController>())
                 {
@@ -65,7 +65,7 @@ public class Boulder : MonoBehaviour
 
             // With no overlap, a landed boulder spawns and shakes the camera. A Player hit spawns
             // it as a trigger instead. Overlapping only environment spawns nothing.
-            if (num == 0)
+            if (overlapCount == 0)
             {
                 var boul = Instantiate(boulderGO, transform.position, Quaternion.identity);
                 boul.GetComponent<CinemachineImpulseSource>().GenerateImpulse();

@@ -15,10 +15,10 @@ public class Checkpoint : MonoBehaviour
         {
             // Parented to the checkpoint, then moved back to the source's world position, so the
             // copy keeps the original spot.
-            GameObject ghostUwu = Instantiate(resetObject, transform);
-            ghostUwu.transform.position = resetObject.transform.position;
-            ghostUwu.SetActive(false);
-            GhostObjects.Add(ghostUwu);
+            GameObject ghost = Instantiate(resetObject, transform);
+            ghost.transform.position = resetObject.transform.position;
+            ghost.SetActive(false);
+            GhostObjects.Add(ghost);
         }
     }
 

@@ -9,16 +9,16 @@ public class KnockBackEffect : SpellEffect
     {
         // Pushes the target directly away from pos at once, not through physics. If pos equals the
         // target position, the direction is zero and there is no push.
-        var currv = (Vector2)pos - (Vector2)targetcontroller.transform.position;
+        var toPos = (Vector2)pos - (Vector2)targetcontroller.transform.position;
 
         //dependning on localscale of gameobject
-        float disper = 1;
+        float distanceScale = 1;
         if (targetcontroller.gameObject.GetComponent<Assets.Scripts.NPC.NpcController>() != null)
         {
             // NPCs move force / LocalScale. For example, force 2 on scale 2 moves 1 unit.
-            disper = 1 / targetcontroller.gameObject.GetComponent<Assets.Scripts.NPC.NpcController>().Model.LocalScale;
+            distanceScale = 1 / targetcontroller.gameObject.GetComponent<Assets.Scripts.NPC.NpcController>().Model.LocalScale;
         }
-        targetcontroller.transform.position += -(Vector3)currv.normalized * force * disper;
+        targetcontroller.transform.position += -(Vector3)toPos.normalized * force * distanceScale;
 
     }
 }

@@ -213,14 +213,14 @@ public class Room : MonoBehaviour
 
         // Holds the IsActive value from when the fade began. If the player enters or leaves
         // mid-fade, the fade restarts toward the new state.
-        bool playerLeftRoom = IsActive;
+        bool wasActive = IsActive;
 
         while (counter < duration)
         {
             counter += Time.deltaTime;
             lightToFade.intensity = Mathf.Lerp(a, b, counter / duration);
 
-            if (playerLeftRoom != IsActive)
+            if (wasActive != IsActive)
             {
                 InitLights(IsActive);
                 yield break;
